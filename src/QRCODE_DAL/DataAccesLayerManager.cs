@@ -126,7 +126,7 @@ namespace QRCODE_DAL
             try
             {
 
-                var cmd = new FbCommand(
+                using var cmd = new FbCommand(
                     "INSERT INTO APP_QRCODE_INFO_BADGE_SENT (BADGE_NUM , NOM, PRENOM, MAIL_RESPONSABLE) VALUES(@NUMBADGE, @NOM, @PRENOM, @RESPONSABLEMAIL);"
                    , Connection.Connection);
                 // The int badge is passed under a VarChar type and left to the provider to
@@ -191,7 +191,7 @@ namespace QRCODE_DAL
             try
             {
 
-                var cmd = new FbCommand(
+                using var cmd = new FbCommand(
                     "UPDATE APP_QRCODE_PARAM SET MAIL_HOST_NAME = @MAIL_HOST_NAME,  MAIL_PORT_NUMBER = @MAIL_PORT_NUMBER, MAIL_FROM_MAIL = @MAIL_FROM_MAIL, MAIL_USER_NAME = @MAIL_USER_NAME, MAIL_PASSWORD = @MAIL_PASSWORD;"
                    , Connection.Connection);
                 cmd.Parameters.Add("@MAIL_HOST_NAME", FbDbType.VarChar).Value = dataToSave.Host;
@@ -228,7 +228,7 @@ namespace QRCODE_DAL
             try
             {
 
-                var cmd = new FbCommand(
+                using var cmd = new FbCommand(
                     "UPDATE APP_QRCODE_PARAM SET LETTRE_TYPE = @MAIL,  OBJET_MAIL = @OBJETMAIL;"
                    , Connection.Connection);
                 cmd.Parameters.Add("@MAIL",FbDbType.VarChar).Value = dataToSave.LETTRE_TYPE;
@@ -290,7 +290,7 @@ namespace QRCODE_DAL
             try
             {
 
-                var cmd = new FbCommand(
+                using var cmd = new FbCommand(
                     "UPDATE APP_QRCODE_PARAM SET MAIL_HOST_NAME = @MAIL_HOST_NAME, MAIL_PORT_NUMBER = @MAIL_PORT_NUMBER,MAIL_FROM_MAIL = @MAIL_FROM_MAIL, MAIL_USER_NAME = @MAIL_USER_NAME, MAIL_PASSWORD = @MAIL_PASSWORD;"
                    , Connection.Connection);
                 cmd.Parameters.Add("@MAIL_HOST_NAME", FbDbType.VarChar).Value = mp.Host;
