@@ -11,16 +11,16 @@ namespace QRCODE_DAL
         public static string Convert_ASCII_UTF8(this string input )
         {
             string str = string.Empty;
-            var nonUnicodeBytes = Encoding.Unicode.GetBytes(input);
-            var utf8Bytes = Encoding.Convert(Encoding.Unicode, Encoding.UTF8, nonUnicodeBytes);
+            var unicodeBytes = Encoding.Unicode.GetBytes(input);
+            var utf8Bytes = Encoding.Convert(Encoding.Unicode, Encoding.UTF8, unicodeBytes);
             for (int i = 0, len = utf8Bytes.Length; i < len; i++)
             {
                 // The zero high byte makes each char equal the byte value, read little-endian by
                 // BitConverter.
-                byte[] bytess = { utf8Bytes[i], 0 };
-                str += BitConverter.ToChar(bytess, 0).ToString();
+                byte[] bytes = { utf8Bytes[i], 0 };
+                str += BitConverter.ToChar(bytes, 0);
             }
-            return str.AsSpan().ToString();
+            return str;
         }
     }
 }
